@@ -1,0 +1,8 @@
+namespace SolmeTix.Extensions;
+
+internal static class StringExtensions
+{
+    public static bool IsNullOrEmpty(this string? value) => string.IsNullOrEmpty(value);
+
+    public static bool IsNullOrWhiteSpace(this string? value) => string.IsNullOrWhiteSpace(value);
+}
