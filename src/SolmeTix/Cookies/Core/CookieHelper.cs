@@ -86,13 +86,13 @@ public static class CookieHelper
         var cookies = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         // TrimEnd drops trailing semicolons so no empty last segment is produced; a semicolon
         // mid-string still yields an empty key.
-        var cookieCollection = cookieHeader!.TrimEnd(';').Split(';');
+        var cookiePairs = cookieHeader!.TrimEnd(';').Split(';');
 
-        foreach (var collectionValue in cookieCollection)
+        foreach (var cookiePair in cookiePairs)
         {
-            // Splitting at most twice keeps any '=' inside the value, so "a=b=c" maps "a" to
-            // "b=c".
-            var pairArray = collectionValue.Split('=', 2);
+            // Splitting into at most two parts keeps any '=' inside the value, so "a=b=c" maps
+            // "a" to "b=c".
+            var pairArray = cookiePair.Split('=', 2);
             
             var key = pairArray[0].Trim();
             // A segment with no '=' is stored as the key with an empty value.
