@@ -22,10 +22,10 @@ namespace Cookies.Core
 
                 string cookieKey = cookieParts[0].Trim();
 
-                string cookievalue = (cookieParts.Length == 1) ? string.Empty : cookieParts[1];
+                string cookieValue = (cookieParts.Length == 1) ? string.Empty : cookieParts[1];
 
                 // A repeated name, in any letter case, keeps its last value.
-                cookiesDictionary[cookieKey] = cookievalue;
+                cookiesDictionary[cookieKey] = cookieValue;
             }
 
             return cookiesDictionary;
